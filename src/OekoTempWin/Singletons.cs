@@ -1,0 +1,7 @@
+using System.Windows.Forms;
+using System.Security.Permissions;
+
+
+namespace Brarador
+{
+}
