@@ -1366,9 +1366,9 @@ namespace OekoTempWin
         private void Process24hData(object sender, EventArgs e)
         {
             Task tDone = sender as Task;
-            MessageCtrlCmd c = tDone.Cmd;
-            double dt = tDone.DoneTime - tDone.TimeStamp;
-            int i = tDone.Cmd.Length;
+            OekoTempCmd c = tDone.Cmd;
+            double dt = (tDone.DoneTime - tDone.TimeStamp).TotalSeconds;
+            int i = (int)tDone.Cmd.Length;
             byte[] buffer = tDone.Cmd.GetBuffer();
         }
 

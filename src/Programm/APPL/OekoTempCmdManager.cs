@@ -9,7 +9,6 @@ using System.Xml.Serialization;
 
 namespace Brarador
 {
-    public delegate void OekoTempRcvEventHandler(object Sender, OekoTempRcvEventArgs e);
     public class OekoTempRcvEventArgs : EventArgs
     {
         private OekoTempCmd cmd;
