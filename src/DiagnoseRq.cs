@@ -187,7 +187,7 @@ namespace Brarador {
         public String DiagFile {
             get {
                 String datum = DateTime.Now.ToShortDateString();
-                return diagDir + "\\" + diagFilePrefix + datum + ".log";
+                return Path.Combine(diagDir, diagFilePrefix + datum + ".log");
             }
         }
 

@@ -14,7 +14,7 @@ namespace Brarador {
                 this.DataSetName = "OekoTempDataSet";
                 this.CaseSensitive = false;
                 filePath = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
-                fileName = filePath + "\\oekoTempSettings.xml";
+                fileName = Path.Combine(filePath, "oekoTempSettings.xml");
                 // Create all Tables
                 tSettings = CreateTableSettings();
                 tTemperatures = CreateTableTemperatures();

@@ -892,7 +892,9 @@ namespace OekoTempWin
 				cbxComPort.Items.Add(port);
 			}
             cbxComPort.Text = oekoTempCtrl.OekoTempDataSet.Tables["Settings"].Rows[0]["ComPort"].ToString();
+            dgOekoTemp.DataSource = null;
             bdsOekoTemp.DataSource = oekoTempCtrl.OekoTempDataSet;
+            dgOekoTemp.DataSource = bdsOekoTemp;
             InitTableStyles();
             // VerboseLevel einstellen
             if(oekoTempCtrl.OekoTempDataSet.Tables["Settings"].Rows[0]["VerboseLevel"] != DBNull.Value)
@@ -995,6 +997,7 @@ namespace OekoTempWin
         }
         protected void ShutDown()
 		{
+            this.FormClosing -= new FormClosingEventHandler(this.FrmOekoTempWin_FormClosing);
             Application.DoEvents();
             oekoTempCtrl.SyncControl = null;
             oekoTempCtrl.OnOekoTempEvent -= oekoTempControl_OnOekoTempEvent;
@@ -1200,7 +1203,12 @@ namespace OekoTempWin
         }
         private void mnuDigiOut_Click(object sender, System.EventArgs e)
         {
+            dgOekoTemp.DataSource = null;
             bdsOekoTemp.DataMember = "DigiOut";
+            dgOekoTemp.DataSource = bdsOekoTemp;
+            dgOekoTemp.TableStyles.Clear();
+            tsDigiOut.MappingName = ((ITypedList)bdsOekoTemp).GetListName(null);
+            dgOekoTemp.TableStyles.Add(tsDigiOut);
             tbpgDataSet.Text = "Ausgänge";
             dgOekoTemp.ContextMenu = null;
             mnuParameter.Enabled = false;
@@ -1209,7 +1217,12 @@ namespace OekoTempWin
         }
         private void mnuParam_Click(object sender, System.EventArgs e)
         {
+            dgOekoTemp.DataSource = null;
             bdsOekoTemp.DataMember = "Parameter";
+            dgOekoTemp.DataSource = bdsOekoTemp;
+            dgOekoTemp.TableStyles.Clear();
+            tsParams.MappingName = ((ITypedList)bdsOekoTemp).GetListName(null);
+            dgOekoTemp.TableStyles.Add(tsParams);
             tbpgDataSet.Text = "Parameter";
             dgOekoTemp.ContextMenu = null;
             mnuParameter.Enabled = true;
@@ -1218,7 +1231,12 @@ namespace OekoTempWin
         }
         private void mnuTemperatures_Click(object sender, System.EventArgs e)
         {
+            dgOekoTemp.DataSource = null;
             bdsOekoTemp.DataMember = "Temperatures";
+            dgOekoTemp.DataSource = bdsOekoTemp;
+            dgOekoTemp.TableStyles.Clear();
+            tsOekoTemp.MappingName = ((ITypedList)bdsOekoTemp).GetListName(null);
+            dgOekoTemp.TableStyles.Add(tsOekoTemp);
             tbpgDataSet.Text = "Temperaturen";
             dgOekoTemp.ContextMenu = null;
             mnuParameter.Enabled = false;
@@ -1279,12 +1297,12 @@ namespace OekoTempWin
             oekoTempCtrl.OekoTempDataSet.Tables["Settings"].Rows[0]["ComPort"] = cbxComPort.Text;
             oekoTempCtrl.SyncControl = this;
             oekoTempCtrl.Start();
-            tbCtrlMain.TabPages.Remove(tbpgStart);
             foreach (TabPage tbpg in tbpgList)
             {
                 tbCtrlMain.TabPages.Add(tbpg);
             }
             tbCtrlMain.SelectedTab = tbpgDataSet;
+            tbCtrlMain.TabPages.Remove(tbpgStart);
             oekoTempCtrl.ReadParameter();
         }
         private void cMnuWriteParamFile_Click(object sender, System.EventArgs e)
