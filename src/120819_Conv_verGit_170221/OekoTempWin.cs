@@ -1087,6 +1087,7 @@ namespace OekoTempWin
                 Cursor.Current = Cursors.Default;
 
             oekoTempCtrl.DoSyncWork();
+            dgOekoTemp.Refresh();
 
             #region Statusanzeige
             int iTime = 100 * oekoTempCtrl.ActualData.Uhrzeit.Hours

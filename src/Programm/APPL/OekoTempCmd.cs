@@ -42,9 +42,36 @@ namespace Brarador
         #region Member Methods
         public byte[] GetBuffer()
         {
-            byte[] b = new byte[96];
-
-            return b;
+            OekoTempCmd b = new OekoTempCmd();
+            WriteValue(b, 100 * uhrzeit.Hours + uhrzeit.Minutes, 1);
+            int aByte = 0;
+            for (int i = 0; i < 16; i++)
+            {
+                if (ausgaenge[i])
+                    aByte |= 1 << i;
+            }
+            b.WriteWord((ushort)aByte);
+            foreach (double t in temperaturen)
+            {
+                WriteValue(b, t, 10);
+            }
+            foreach (double v in new double[] { tsoll1, tsoll2, tsoll3, tvl, trl, dT, dFL })
+            {
+                WriteValue(b, v, 10);
+            }
+            WriteValue(b, leistung, 100);
+            WriteValue(b, leistungTag, 10);
+            WriteValue(b, leistungGesamt, 100);
+            for (int i = 40; i < 60; i++)
+            {
+                b.WriteWord(b.SwapWord(status[i]));
+            }
+            b.WriteByte((byte)Math.Round(spezWaermekap * 10));
+            return b.ToArray();
+        }
+        private static void WriteValue(OekoTempCmd aCmd, double aValue, int aScale)
+        {
+            aCmd.WriteWord(aCmd.SwapWord((ushort)(int)Math.Round(aValue * aScale)));
         }
         public void Update(ref OekoTempCmd aCmd)
         {

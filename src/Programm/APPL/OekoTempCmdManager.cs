@@ -461,6 +461,19 @@ namespace Brarador
         }
 
         #region Member Methods
+        public void Data24hAnswerSim(byte[] aBuffer)
+        {
+            OekoTempCmd cmd = new OekoTempCmd();
+            cmd.Destination = this.RemoteId;
+            cmd.Source = this.LocalId;
+            cmd.Indicator = CmdIndicator.Answer;
+            cmd.Cmd = CmdNo.DataOekoTemp24;
+            cmd.Write(aBuffer, 0, aBuffer.Length);
+            cmd.DoComplete();
+            this.serialPort.Write(cmd);
+            FileDiagnoseRq.Instance.ReportInfo("CMD-OUT :" + cmd.MyToString());
+        }
+
         public void DataAnswerSim(byte[] aBuffer)
         {
             OekoTempCmd cmd = new OekoTempCmd();
@@ -589,6 +602,18 @@ namespace Brarador
             cmd.Indicator = CmdIndicator.Answer;
             cmd.Cmd = CmdNo.ParamOekoTempRd;
             cmd.Write(aBuffer, 0, aBuffer.Length);
+            cmd.DoComplete();
+            this.serialPort.Write(cmd);
+            FileDiagnoseRq.Instance.ReportInfo("CMD-OUT :" + cmd.MyToString());
+        }
+
+        public void ParamWrAnswerSim()
+        {
+            OekoTempCmd cmd = new OekoTempCmd();
+            cmd.Destination = this.RemoteId;
+            cmd.Source = this.LocalId;
+            cmd.Indicator = CmdIndicator.Answer;
+            cmd.Cmd = CmdNo.ParamOekoTempWr;
             cmd.DoComplete();
             this.serialPort.Write(cmd);
             FileDiagnoseRq.Instance.ReportInfo("CMD-OUT :" + cmd.MyToString());

@@ -459,6 +459,7 @@ namespace Brarador
                             switch (currentTask.Type)
 		                        {
                                 case TaskType.ReadParameter:
+                                    ParamAnswer=false;
                                     oekoTempCmdManager.RequestParameter();
                                     workState=WorkState.WaitForParamReadAnswer;
                                     break;
@@ -725,6 +726,17 @@ namespace Brarador
                     if(currentCommand.Indicator==CmdIndicator.CmdReq &&	currentCommand.Cmd==CmdNo.ParamOekoTempRd)
                         {
                             oekoTempCmdManager.ParamRdAnswerSim(parameter.Buffer);
+                            return;
+                            }
+                    if(currentCommand.Indicator==CmdIndicator.CmdReq &&	currentCommand.Cmd==CmdNo.ParamOekoTempWr)
+                        {
+                            parameter.Update(ref currentCommand);
+                            oekoTempCmdManager.ParamWrAnswerSim();
+                            return;
+                            }
+                    if(currentCommand.Indicator==CmdIndicator.CmdReq &&	currentCommand.Cmd==CmdNo.DataOekoTemp24)
+                        {
+                            oekoTempCmdManager.Data24hAnswerSim(actualData.GetBuffer());
                             return;
                             }
                     }
