@@ -90,9 +90,37 @@ namespace OekoTempWin.Tests
             Assert.Equal(-1, p[551]);
             Assert.Equal(-1, p[-1]);
 
+            DateTime before = DateTime.Now;
             p[0] = 1;
-            DateTime now = DateTime.Now;
-            Assert.InRange(p[0], 100 * now.Hour + now.Minute - 1, 100 * now.Hour + now.Minute);
+            DateTime after = DateTime.Now;
+            Assert.Contains(p[0], new[] { 100 * before.Hour + before.Minute, 100 * after.Hour + after.Minute });
+        }
+
+        [Fact]
+        public void ActualDataReadsKnownFrameAndGetBufferIsItsInverse()
+        {
+            byte[] payload = new byte[97];
+            payload[0] = 0x04; payload[1] = 0xD2;   // 12:34
+            payload[2] = 0x05; payload[3] = 0x80;   // outputs 0, 2 and 15
+            payload[4] = 0x00; payload[5] = 0xD7;   // T0 21.5
+            payload[6] = 0xFF; payload[7] = 0xE2;   // T1 -3.0
+            payload[36] = 0x01; payload[37] = 0x2C; // Tsoll1 30.0
+            payload[50] = 0x30; payload[51] = 0x39; // Leistung 123.45
+            payload[57] = 7;                        // Status[40]
+            payload[96] = 42;                       // SpezWaermekap 4.2
+            OekoTempCmd cmd = new OekoTempCmd(Frame(5, CmdNo.DataOekoTemp, payload));
+            ActualData data = new ActualData();
+            data.Update(ref cmd);
+
+            Assert.Equal(new TimeSpan(12, 34, 0), data.Uhrzeit);
+            Assert.Equal(new[] { 0, 2, 15 }, Enumerable.Range(0, 16).Where(i => data.Ausgaenge[i]).ToArray());
+            Assert.Equal(21.5, data.Temperaturen[0]);
+            Assert.Equal(-3.0, data.Temperaturen[1]);
+            Assert.Equal(30.0, data.Tsoll1);
+            Assert.Equal(123.45, data.Leistung);
+            Assert.Equal(7, data.Status[40]);
+            Assert.Equal(4.2, data.SpezWaermekap);
+            Assert.Equal(payload, data.GetBuffer());
         }
     }
 }
