@@ -459,7 +459,6 @@ namespace Brarador
                             switch (currentTask.Type)
 		                        {
                                 case TaskType.ReadParameter:
-                                    ParamAnswer=false;
                                     oekoTempCmdManager.RequestParameter();
                                     workState=WorkState.WaitForParamReadAnswer;
                                     break;
