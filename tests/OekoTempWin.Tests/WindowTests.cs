@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -24,8 +25,7 @@ namespace OekoTempWin.Tests
             using (FrmOekoTempWin form = new FrmOekoTempWin())
             {
                 TabControl tabs = (TabControl)form.Controls.Find("tbCtrlMain", true)[0];
-                Assert.Equal(new[] { "tbpgStart" }, new[] { tabs.TabPages[0].Name });
-                Assert.Single(tabs.TabPages);
+                Assert.Equal("tbpgStart", Assert.Single(tabs.TabPages.Cast<TabPage>()).Name);
                 Assert.Equal("/dev/ttyOekoTest", form.Controls.Find("cbxComPort", true)[0].Text);
             }
         }
