@@ -1202,14 +1202,20 @@ namespace OekoTempWin
             tWrPm.OnDoneEvent += ParamSendDone;
             tbCtrlMain.Enabled = false;
         }
-        private void mnuDigiOut_Click(object sender, System.EventArgs e)
+        // Mono's DataGrid can't follow a DataMember change while bound and names every BindingSource list
+        // "DataRowView": rebind the grid and give the table's style the list name the grid looks for
+        private void ShowTable(string dataMember, DataGridTableStyle tableStyle)
         {
             dgOekoTemp.DataSource = null;
-            bdsOekoTemp.DataMember = "DigiOut";
+            bdsOekoTemp.DataMember = dataMember;
             dgOekoTemp.DataSource = bdsOekoTemp;
             dgOekoTemp.TableStyles.Clear();
-            tsDigiOut.MappingName = ((ITypedList)bdsOekoTemp).GetListName(null);
-            dgOekoTemp.TableStyles.Add(tsDigiOut);
+            tableStyle.MappingName = ((ITypedList)bdsOekoTemp).GetListName(null);
+            dgOekoTemp.TableStyles.Add(tableStyle);
+        }
+        private void mnuDigiOut_Click(object sender, System.EventArgs e)
+        {
+            ShowTable("DigiOut", tsDigiOut);
             tbpgDataSet.Text = "Ausgänge";
             dgOekoTemp.ContextMenu = null;
             mnuParameter.Enabled = false;
@@ -1218,12 +1224,7 @@ namespace OekoTempWin
         }
         private void mnuParam_Click(object sender, System.EventArgs e)
         {
-            dgOekoTemp.DataSource = null;
-            bdsOekoTemp.DataMember = "Parameter";
-            dgOekoTemp.DataSource = bdsOekoTemp;
-            dgOekoTemp.TableStyles.Clear();
-            tsParams.MappingName = ((ITypedList)bdsOekoTemp).GetListName(null);
-            dgOekoTemp.TableStyles.Add(tsParams);
+            ShowTable("Parameter", tsParams);
             tbpgDataSet.Text = "Parameter";
             dgOekoTemp.ContextMenu = null;
             mnuParameter.Enabled = true;
@@ -1232,12 +1233,7 @@ namespace OekoTempWin
         }
         private void mnuTemperatures_Click(object sender, System.EventArgs e)
         {
-            dgOekoTemp.DataSource = null;
-            bdsOekoTemp.DataMember = "Temperatures";
-            dgOekoTemp.DataSource = bdsOekoTemp;
-            dgOekoTemp.TableStyles.Clear();
-            tsOekoTemp.MappingName = ((ITypedList)bdsOekoTemp).GetListName(null);
-            dgOekoTemp.TableStyles.Add(tsOekoTemp);
+            ShowTable("Temperatures", tsOekoTemp);
             tbpgDataSet.Text = "Temperaturen";
             dgOekoTemp.ContextMenu = null;
             mnuParameter.Enabled = false;
