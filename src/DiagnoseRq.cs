@@ -132,6 +132,7 @@ namespace Brarador {
             if (diagThread != null && running) return;
             diagThread = new Thread(new ThreadStart(this.Execute));
             terminated = false;
+            running = true;
             diagThread.Start();
             ReportInfo("Diagnose Started");
             active = true;
@@ -148,8 +149,10 @@ namespace Brarador {
                     totalTimeout += 100;
                     if (running && totalTimeout > 3 * waitOneTimeout) {
                         diagThread.Abort();
+                        break;
                     }
                 }
+                diagThread.Join();
             }
             // Thread nicht mehr existent
             diagThread = null;
@@ -186,7 +189,7 @@ namespace Brarador {
 
         public String DiagFile {
             get {
-                String datum = DateTime.Now.ToShortDateString();
+                String datum = DateTime.Now.ToShortDateString().Replace('/', '-');
                 return Path.Combine(diagDir, diagFilePrefix + datum + ".log");
             }
         }
@@ -253,7 +256,9 @@ namespace Brarador {
                 ProcessNewMessages(); // lese den restlichen Puffer
             }
             catch (ThreadAbortException e) {
-                FMessageQueue.Add(base.PrepareDiagMessage(DiagMsgType.Info, "Diagnose Stopped!" + e.Message));
+                lock (this) {
+                    FMessageQueue.Add(base.PrepareDiagMessage(DiagMsgType.Info, "Diagnose Stopped!" + e.Message));
+                }
                 ProcessNewMessages();
                 running = false;
             }
@@ -262,14 +267,21 @@ namespace Brarador {
         // Ausgabe der Messages
         protected virtual void ProcessNewMessages() {
             FStreamWriter = File.AppendText(DiagFile);
-            while (FMessageQueue.Count > 0) {
-                String line = (String)FMessageQueue[0];
-                FMessageQueue.RemoveAt(0);
-                FStreamWriter.WriteLine(line);
-                // Zusätzliches Event im GUI-Thread erzeugen
-                base.Report(line);
+            try {
+                while (FMessageQueue.Count > 0) {
+                    String line;
+                    lock (this) {
+                        line = (String)FMessageQueue[0];
+                        FMessageQueue.RemoveAt(0);
+                    }
+                    FStreamWriter.WriteLine(line);
+                    // Zusätzliches Event im GUI-Thread erzeugen
+                    base.Report(line);
+                }
             }
-            FStreamWriter.Close();
+            finally {
+                FStreamWriter.Close();
+            }
         }
 
         /// <summary>

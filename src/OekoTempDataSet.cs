@@ -33,12 +33,12 @@ namespace Brarador {
         /// <summary>
         /// calls SaveToFile() before object is destroyed
         /// </summary>
-        public void Dispose() {
+        protected override void Dispose(bool disposing) {
             if (disposed) return;
 
             SaveToFile();
             disposed = true;
-            base.Dispose(true);
+            base.Dispose(disposing);
         }
 
         /// <summary>
@@ -64,7 +64,7 @@ namespace Brarador {
                 }
 
                 if (tTemperatures.Rows.Count != 16) { // check entry anzahl
-                    for (int i = 0; i < 16; i++) {
+                    for (int i = tTemperatures.Rows.Count; i < 16; i++) {
                         tTemperatures.Rows.Add(tTemperatures.NewRow());
                         tTemperatures.Rows[i]["Name"] = "T" + i.ToString();
                         tTemperatures.Rows[i]["Value"] = (double)(0.0);
@@ -72,7 +72,7 @@ namespace Brarador {
                 }
 
                 if (tDigiOut.Rows.Count != 16) { // check entry anzahl
-                    for (int i = 0; i < 16; i++) {
+                    for (int i = tDigiOut.Rows.Count; i < 16; i++) {
                         tDigiOut.Rows.Add(tDigiOut.NewRow());
                         tDigiOut.Rows[i]["Name"] = "Ausgang " + i.ToString();
                         tDigiOut.Rows[i]["Value"] = (bool)(false);
@@ -80,7 +80,7 @@ namespace Brarador {
                 }
                 
                 if (this.tParameter.Rows.Count != 551) {
-                    for (int i = 0; i < 551; i++) {
+                    for (int i = tParameter.Rows.Count; i < 551; i++) {
                         tParameter.Rows.Add(tParameter.NewRow());
                         tParameter.Rows[i]["Name"] = "Parameter " + i.ToString();
                         tParameter.Rows[i]["Value"] = (UInt16)(0);

@@ -574,7 +574,7 @@ namespace OekoTempWin
             this.rbKesselWWHK.Name = "rbKesselWWHK";
             this.rbKesselWWHK.TabStop = true;
             this.rbKesselWWHK.UseVisualStyleBackColor = true;
-            this.rbKesselWWHK.CheckedChanged += new EventHandler(this.rbBoilerClicked);
+            this.rbKesselWWHK.Click += new EventHandler(this.rbBoilerClicked);
             // 
             // rbKesselWW
             // 
@@ -582,7 +582,7 @@ namespace OekoTempWin
             this.rbKesselWW.Name = "rbKesselWW";
             this.rbKesselWW.TabStop = true;
             this.rbKesselWW.UseVisualStyleBackColor = true;
-            this.rbKesselWW.CheckedChanged += new EventHandler(this.rbBoilerClicked);
+            this.rbKesselWW.Click += new EventHandler(this.rbBoilerClicked);
             // 
             // rbKesselHK
             // 
@@ -590,7 +590,7 @@ namespace OekoTempWin
             this.rbKesselHK.Name = "rbKesselHK";
             this.rbKesselHK.TabStop = true;
             this.rbKesselHK.UseVisualStyleBackColor = true;
-            this.rbKesselHK.CheckedChanged += new EventHandler(this.rbBoilerClicked);
+            this.rbKesselHK.Click += new EventHandler(this.rbBoilerClicked);
             // 
             // rbKesselSperre
             // 
@@ -598,7 +598,7 @@ namespace OekoTempWin
             this.rbKesselSperre.Name = "rbKesselSperre";
             this.rbKesselSperre.TabStop = true;
             this.rbKesselSperre.UseVisualStyleBackColor = true;
-            this.rbKesselSperre.CheckedChanged += new EventHandler(this.rbBoilerClicked);
+            this.rbKesselSperre.Click += new EventHandler(this.rbBoilerClicked);
             // 
             // rbKesselAus
             // 
@@ -607,7 +607,7 @@ namespace OekoTempWin
             this.rbKesselAus.Name = "rbKesselAus";
             this.rbKesselAus.TabStop = true;
             this.rbKesselAus.UseVisualStyleBackColor = true;
-            this.rbKesselAus.CheckedChanged += new EventHandler(this.rbBoilerClicked);
+            this.rbKesselAus.Click += new EventHandler(this.rbBoilerClicked);
             // 
             // lblHkCommon
             // 
@@ -1139,7 +1139,7 @@ namespace OekoTempWin
                     break;
                 case 3:
                     FileDiagnoseRq.Instance.Start();
-                    FileDiagnoseRq.Instance.verboseLevel = VerboseLevel.Info;
+                    FileDiagnoseRq.Instance.VerboseLevel = VerboseLevel.Info;
                     break;
                 default:
                     break;

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -44,13 +45,21 @@ namespace OekoTempWin.Tests
             first.Tables["Settings"].Rows[0]["ComPort"] = "/tmp/ttyOeko0";
             first.Tables["Settings"].Rows[0]["VerboseLevel"] = VerboseLevel.Warning;
             first.Tables["Parameter"].Rows[7]["Value"] = 77;
-            first.Dispose();
+            ((IDisposable)first).Dispose();
 
             OekoTempDataSet next = new OekoTempDataSet();
             Assert.Equal("/tmp/ttyOeko0", next.Tables["Settings"].Rows[0]["ComPort"]);
             Assert.Equal(VerboseLevel.Warning, (VerboseLevel)next.Tables["Settings"].Rows[0]["VerboseLevel"]);
             Assert.Equal((ushort)77, next.Tables["Parameter"].Rows[7]["Value"]);
             Assert.Equal(551, next.Tables["Parameter"].Rows.Count);
+
+            // a file with fewer parameters keeps their values and is filled up to 551
+            for (int i = 550; i >= 10; i--)
+                next.Tables["Parameter"].Rows.RemoveAt(i);
+            next.SaveToFile();
+            DataTable parameter = new OekoTempDataSet().Tables["Parameter"];
+            Assert.Equal(551, parameter.Rows.Count);
+            Assert.Equal((ushort)77, parameter.Rows[7]["Value"]);
         }
 
         [Fact]
@@ -71,16 +80,20 @@ namespace OekoTempWin.Tests
         public void DiagnosticsFilterByLevelIntoEventAndLogFile()
         {
             FileDiagnoseRq diag = FileDiagnoseRq.Instance;
+            diag.Stop();
             diag.DiagDir = Path.GetTempPath();
             diag.SyncControl = null;
-            diag.VerboseLevel = VerboseLevel.Warning;
+            diag.VerboseLevel = VerboseLevel.Info;
             string lines = "";
             ManualResetEvent got = new ManualResetEvent(false);
             MessageHandler handler = (s, m) => { lines += m + "\n"; got.Set(); };
             diag.OnDiagMessage += handler;
             diag.Start();
-            Thread.Sleep(300);
+            Assert.True(got.WaitOne(5000));
+            Assert.Contains("-I:Diagnose Started", lines);
 
+            got.Reset();
+            diag.VerboseLevel = VerboseLevel.Warning;
             diag.ReportInfo("info dropped");
             diag.ReportWarning("warning kept");
             Assert.True(got.WaitOne(5000));
@@ -90,6 +103,13 @@ namespace OekoTempWin.Tests
             Assert.DoesNotContain("info dropped", lines);
             Assert.Contains("warning kept", File.ReadAllText(diag.DiagFile));
             Assert.EndsWith("Diag_" + DateTime.Now.ToString("dd.MM.yyyy") + ".log", diag.DiagFile);
+
+            // a short date with slashes stays a file name in the diagnostics folder
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+            string usFile = diag.DiagFile;
+            Thread.CurrentThread.CurrentCulture = culture;
+            Assert.Equal(Path.GetDirectoryName(diag.DiagFile), Path.GetDirectoryName(usFile));
         }
 
         [Fact]
