@@ -101,7 +101,7 @@ namespace Brarador {
             }
             if (OnRcvEvent != null) {
                 if (syncControl != null)
-                    syncControl.Invoke(OnRcvEvent, new object[] { this, eLoc });
+                    syncControl.BeginInvoke(OnRcvEvent, new object[] { this, eLoc });
                 else
                     OnRcvEvent(this, eLoc);
             }

@@ -50,6 +50,12 @@ namespace OekoTempWin.Tests
             byte[] second = Frame(5, CmdNo.Token, new byte[0]);
             List<OekoTempCmd> both = Feed(frame.Concat(second).ToArray());
             Assert.Equal(new[] { CmdNo.DataOekoTemp, CmdNo.Token }, both.Select(c => c.Cmd).ToArray());
+
+            // byte by byte; after a read that ends on a 0xff of the payload; after a frame's end, one with a 0xfe
+            Assert.Single(Feed(frame.Select(b => new[] { b }).ToArray()));
+            byte[] withFf = Frame(5, CmdNo.DataOekoTemp, new byte[] { 1, 0xff, 2 });
+            Assert.Equal(2, Feed(withFf.Take(10).ToArray(), withFf.Skip(10).Concat(second).ToArray()).Count);
+            Assert.Equal(2, Feed(frame, Frame(5, CmdNo.DataOekoTemp, new byte[] { 1, 0xfe, 2 })).Count);
         }
 
         [Fact]

@@ -14,15 +14,19 @@ namespace OekoTempWin.Tests
     public sealed class SimulatedController : IDisposable
     {
         public static readonly double[] Temperatures = { 21.5, -3.5, 60, 45.2, 0.1, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 99.9 };
-        public readonly string Port;
+        public readonly string Port, FarPort;
         readonly Process socat, simulation;
 
-        public SimulatedController()
+        // simulate = false: the line alone, its far end left to the test
+        public SimulatedController(bool simulate = true)
         {
             string link = Path.Combine(Path.GetTempPath(), "ttyOeko" + Guid.NewGuid().ToString("N").Substring(0, 8));
             Port = link + "0";
+            FarPort = link + "1";
             socat = Process.Start("socat", "pty,raw,echo=0,link=" + link + "0 pty,raw,echo=0,link=" + link + "1");
             WaitFor(() => File.Exists(link + "0") && File.Exists(link + "1"));
+            if (!simulate)
+                return;
             string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "OekoTempSim.exe");
             simulation = Process.Start("mono", "\"" + exe + "\" " + link + "1 "
                 + string.Join(" ", Temperatures.Select(t => t.ToString(System.Globalization.CultureInfo.InvariantCulture))));
@@ -40,7 +44,8 @@ namespace OekoTempWin.Tests
 
         public void Dispose()
         {
-            simulation.Kill();
+            if (simulation != null)
+                simulation.Kill();
             socat.Kill();
         }
     }
@@ -163,6 +168,71 @@ namespace OekoTempWin.Tests
             Assert.Equal(CmdNo.DataOekoTemp24, task.Cmd.Cmd);
             Assert.True(task.DoneTime >= task.TimeStamp);
             Run(control.ReadParameter());
+        }
+
+        [Fact]
+        public void LateAnswersNeitherBlockTheLineNorPassForParameters()
+        {
+            using (SimulatedController line = new SimulatedController(false))
+            {
+                BlockingCollection<OekoTempCmd> frames = new BlockingCollection<OekoTempCmd>();
+                OekoTempCmdManager controller = new OekoTempCmdManager { LocalId = 1, RemoteId = 5 };
+                controller.OnCmdRcvEvent += (s, e) => frames.Add(e.Cmd);
+                controller.SerialPort.PortName = line.FarPort;
+                controller.Active = true;
+                OekoTempControl pc = new OekoTempControl();
+                pc.SerialPort.PortName = line.Port;
+                pc.ReadParameter();
+                pc.Start();
+
+                Action<CmdIndicator, CmdNo> next = (indicator, cmdNo) =>
+                {
+                    OekoTempCmd cmd;
+                    Assert.True(frames.TryTake(out cmd, 5000), "no " + indicator + "-" + cmdNo);
+                    Assert.Equal(indicator + "-" + cmdNo, cmd.Indicator + "-" + cmd.Cmd);
+                };
+                byte[] data = new ActualData().GetBuffer();
+                Parameter parameter = new Parameter();
+                controller.OfferTokenSim();
+                controller.OfferTokenSim();
+                next(CmdIndicator.CmdReq, CmdNo.Token);
+                controller.ReqTokenAnswerSim();
+                next(CmdIndicator.CmdReq, CmdNo.ParamOekoTempRd);
+                controller.ParamRdAnswerSim(parameter.Buffer);
+                next(CmdIndicator.CmdReq, CmdNo.DataOekoTemp);
+                controller.DataAnswerSim(data);
+                next(CmdIndicator.Offer, CmdNo.Token);
+
+                // a late data answer while the PC offers the token, then a second read answered after a stray one
+                Task second = pc.ReadParameter();
+                controller.DataAnswerSim(data);
+                controller.RequestTokenSim();
+                next(CmdIndicator.Answer, CmdNo.Token);
+                controller.OfferTokenSim();
+                controller.OfferTokenSim();
+                next(CmdIndicator.CmdReq, CmdNo.Token);
+                controller.ReqTokenAnswerSim();
+                next(CmdIndicator.CmdReq, CmdNo.ParamOekoTempRd);
+                parameter[5] = 66;
+                controller.DataAnswerSim(data);
+                controller.ParamRdAnswerSim(parameter.Buffer);
+                next(CmdIndicator.Offer, CmdNo.Token);
+                Assert.Equal(CmdNo.ParamOekoTempRd, second.Cmd.Cmd);
+                Assert.Equal(66, pc.Parameter[5]);
+
+                // a done handler that throws ends the protocol thread, not the program, and Dispose returns
+                pc.ReadParameter().OnDoneEvent += (s, e) => { throw new InvalidOperationException("done handler"); };
+                controller.RequestTokenSim();
+                next(CmdIndicator.Answer, CmdNo.Token);
+                controller.OfferTokenSim();
+                controller.OfferTokenSim();
+                next(CmdIndicator.CmdReq, CmdNo.Token);
+                controller.ReqTokenAnswerSim();
+                next(CmdIndicator.CmdReq, CmdNo.ParamOekoTempRd);
+                controller.ParamRdAnswerSim(parameter.Buffer);
+                pc.Dispose();
+                controller.Active = false;
+            }
         }
 
         [Fact]

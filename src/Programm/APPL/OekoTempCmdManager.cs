@@ -115,17 +115,17 @@ namespace Brarador
             bool ret = true;
             if (MsgStart != 0xffff)
             {
-                validationMsg = " wrong MsgStart:" + MsgStart.ToString() + ";";
+                validationMsg += " wrong MsgStart:" + MsgStart.ToString() + ";";
                 ret = false;
             }
             if (MsgEnd != 0xfefe)
             {
-                validationMsg = " wrong MsgEnd:" + MsgEnd.ToString() + ";";
+                validationMsg += " wrong MsgEnd:" + MsgEnd.ToString() + ";";
                 ret = false;
             }
             if (this.MsgLen != this.Length - 8)
             {
-                validationMsg = " wrong MsgLen! this.Length=" + this.Length.ToString() + " MsgLen=" + this.MsgLen + ";";
+                validationMsg += " wrong MsgLen! this.Length=" + this.Length.ToString() + " MsgLen=" + this.MsgLen + ";";
                 ret = false;
             }
             //compute checksum
@@ -137,7 +137,7 @@ namespace Brarador
             }
             if (sum != this.CheckSum)
             {
-                validationMsg = " wrong Checksum! sum=" + sum.ToString() + " CheckSum="+this.CheckSum.ToString()+";";
+                validationMsg += " wrong Checksum! sum=" + sum.ToString() + " CheckSum="+this.CheckSum.ToString()+";";
                 ret = false;
             }
             if (ret)
@@ -406,17 +406,17 @@ namespace Brarador
             try
             {
                 bool found = false;
-                while (BufferIdx < e.RcvByteArrData.Length - 1)
+                while (BufferIdx < e.RcvByteArrData.Length)
                 {
                     if (e.RcvByteArrData[BufferIdx] == 0xff)
                     {
-                        if (this.lastByte == 0xff)
+                        if (BufferIdx == 0 && this.lastByte == 0xff)
                         {
                             found = true;
                             BufferIdx++;
                             break;
                         }
-                        else if (e.RcvByteArrData[BufferIdx + 1] == 0xff)
+                        else if (BufferIdx < e.RcvByteArrData.Length - 1 && e.RcvByteArrData[BufferIdx + 1] == 0xff)
                         {
                             found = true;
                             BufferIdx++;
@@ -528,6 +528,7 @@ namespace Brarador
                     }
                     if (this.currentCmd == null)
                     {
+                        this.lastByte = e.RcvByteArrData[e.RcvByteArrData.Length - 1];
                         return;  // no message start found
                     }
                     bool completeMsg = false;
@@ -536,7 +537,7 @@ namespace Brarador
                         this.currentCmd.WriteByte(e.RcvByteArrData[i]);
                         if (e.RcvByteArrData[i] == 0xfe)
                         {
-                            if (this.lastByte == 0xfe)
+                            if (i == 0 && this.lastByte == 0xfe)
                             {
                                 completeMsg = true;
                             }
@@ -560,7 +561,7 @@ namespace Brarador
                             {
                                 byte[] aBuffer = this.currentCmd.GetBuffer();
                                 FileDiagnoseRq.Instance.ReportError(this.currentCmd.ValidationMsg);
-                                FileDiagnoseRq.Instance.ReportError(aBuffer.ToString());
+                                FileDiagnoseRq.Instance.ReportError(BitConverter.ToString(aBuffer, 0, (int)this.currentCmd.Length));
                                 this.currentCmd = null;
                                 this.lastByte = 0;
                             }
@@ -579,6 +580,7 @@ namespace Brarador
                             i = this.FindMsgStart(i, e);
                             if (this.currentCmd == null)
                             {
+                                this.lastByte = e.RcvByteArrData[e.RcvByteArrData.Length - 1];
                                 return;
                             }
                             i--;
@@ -590,6 +592,8 @@ namespace Brarador
                 catch (Exception ex)
                 {
                     FileDiagnoseRq.Instance.ReportError(ex.Message);
+                    this.currentCmd = null;
+                    this.lastByte = 0;
                 }
             }
         }

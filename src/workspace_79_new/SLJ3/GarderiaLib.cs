@@ -79,11 +79,11 @@ namespace Brarador
                 }
                 // event handlers
                 public void AddTask(Task aTask){
-                    taskQueue.Add(aTask);
+                    lock(taskQueue){taskQueue.Add(aTask);}
                     }
                 public void CmdReceived(object Sender, OekoTempRcvEventArgs e)
                 {
-                    CmdList.Add(e.Cmd);
+                    lock(CmdList){CmdList.Add(e.Cmd);}
                     CmdRcvEvent.Set();
                 }
                 public virtual void Dispose()
@@ -163,7 +163,7 @@ namespace Brarador
                     if((DateTime.Now-LastIntervalTime).TotalSeconds>actionInterval)
                         {
                             Task aTask=new Task(TaskType.ReadData);
-                            taskQueue.Add(aTask);
+                            AddTask(aTask);
                             LastIntervalTime=DateTime.Now;
                             }
                     if(taskQueue.Count>0)
@@ -337,7 +337,7 @@ namespace Brarador
                             }
                         rcvThreadRunning=false;
                     }
-                catch(ThreadAbortException e){
+                catch(Exception e){
                         FileDiagnoseRq.Instance.ReportWarning("OekoTempControl.MsgRcvThreadExecute : "+e.Message);
                         rcvThreadRunning=false;
                         }
@@ -348,8 +348,11 @@ namespace Brarador
                     if(CmdList.Count>0)
                     {
                         IsOnline=true;
-                        currentCommand=(OekoTempCmd)CmdList[0];
-                        CmdList.RemoveAt(0);
+                        lock(CmdList)
+                            {
+                                currentCommand=(OekoTempCmd)CmdList[0];
+                                CmdList.RemoveAt(0);
+                                }
                         if(currentCommand.Indicator==CmdIndicator.Offer &&	currentCommand.Cmd==CmdNo.Token)
                             {TokenOffered=true; return;}
                         if(currentCommand.Indicator==CmdIndicator.Answer && currentCommand.Cmd==CmdNo.Token)
@@ -357,13 +360,13 @@ namespace Brarador
                         if(currentCommand.Indicator==CmdIndicator.CmdReq && currentCommand.Cmd==CmdNo.Token)
                             {TokenRequested=true; return;}
                         if(currentCommand.Indicator==CmdIndicator.Answer &&	currentCommand.Cmd==CmdNo.DataOekoTemp)
-                            {DataAnswer=true;CmdListLocked=true; return;}
+                            {DataAnswer=true;CmdListLocked=(workState==WorkState.WaitForDataAnswer); return;}
                         if(currentCommand.Indicator==CmdIndicator.Answer &&	currentCommand.Cmd==CmdNo.DataOekoTemp24)
-                            {DataAnswer24h=true;CmdListLocked=true; return;}
+                            {DataAnswer24h=true;CmdListLocked=(workState==WorkState.WaitFor24hDataAnswer); return;}
                         if(currentCommand.Indicator==CmdIndicator.Answer &&	currentCommand.Cmd==CmdNo.ParamOekoTempRd)
-                            {ParamAnswer=true; CmdListLocked=true; return;}
+                            {ParamAnswer=true; CmdListLocked=(workState==WorkState.WaitForParamReadAnswer); return;}
                         if(currentCommand.Indicator==CmdIndicator.Answer &&	currentCommand.Cmd==CmdNo.ParamOekoTempWr)
-                            {ParamWriteAnswer=true; CmdListLocked=true; return;}
+                            {ParamWriteAnswer=true; CmdListLocked=(workState==WorkState.WaitForParamWriteAsnwer); return;}
                         }
                 }
                 private void ProcessStateMachine()
@@ -453,12 +456,16 @@ namespace Brarador
                 {
                     if(taskQueue.Count>0)
                         {
-                            currentTask=(Task)taskQueue[0];
-                            currentTask.SyncControl=syncControl;
-                            taskQueue.RemoveAt(0);
+                            lock(taskQueue)
+                                {
+                                    currentTask=(Task)taskQueue[0];
+                                    currentTask.SyncControl=syncControl;
+                                    taskQueue.RemoveAt(0);
+                                    }
                             switch (currentTask.Type)
 		                        {
                                 case TaskType.ReadParameter:
+                                    ParamAnswer=false;
                                     oekoTempCmdManager.RequestParameter();
                                     workState=WorkState.WaitForParamReadAnswer;
                                     break;
@@ -494,7 +501,7 @@ namespace Brarador
                         {
                             return -99999;
                             }
-                    if(aValue>=127)
+                    if(aValue>127)
                         {
                             return aValue-256;
                             }
@@ -589,14 +596,14 @@ namespace Brarador
             public Task ReadParameter()
                 {
                     Task aTask=new Task(TaskType.ReadParameter);
-                    taskQueue.Add(aTask);
+                    AddTask(aTask);
                     return aTask;
                     }
             public Task SetDayOffset(int hk,int value)
             {
                 WriteSignedParamByte(cHKOffsetDayIdx+hk,value);
                 Task aTask=new Task(TaskType.WriteParameter);
-                taskQueue.Add(aTask);
+                AddTask(aTask);
                 return aTask;
                 }
             public void SetDayOffsetNoTask(int hk,int value)
@@ -607,7 +614,7 @@ namespace Brarador
             {
                 WriteSignedParamByte(cHKOffsetNightIdx+hk,value);
                 Task aTask=new Task(TaskType.WriteParameter);
-                taskQueue.Add(aTask);
+                AddTask(aTask);
                 return aTask;
                 }
             public void SetNightOffsetNoTask(int hk,int value)
@@ -618,7 +625,7 @@ namespace Brarador
             {
                 Parameter[cOnOffIdx+hk]=value;
                 Task aTask=new Task(TaskType.WriteParameter);
-                taskQueue.Add(aTask);
+                AddTask(aTask);
                 return aTask;
                 }
             public void SetOnOffSettingNoTask(int hk,int value)
@@ -629,7 +636,7 @@ namespace Brarador
             {
                 Parameter[cPartyIdx+hk]=value;
                 Task aTask=new Task(TaskType.WriteParameter);
-                taskQueue.Add(aTask);
+                AddTask(aTask);
                 return aTask;
                 }
             public void SetPartySettingNoTask(int hk,int value)
@@ -643,7 +650,7 @@ namespace Brarador
                  else
                     {Parameter[cVacationIdx+hk]=0;}
                 Task aTask=new Task(TaskType.WriteParameter);
-                taskQueue.Add(aTask);
+                AddTask(aTask);
                 return aTask;
                 }
             public void SetVacationSettingNoTask(int hk,bool value)
@@ -666,7 +673,7 @@ namespace Brarador
                         Parameter[i]=Convert.ToInt32(oekoTempDataSet.Tables["Parameter"].Rows[i]["Value"]);
                         }
                 Task aTask=new Task(TaskType.WriteParameter);
-                taskQueue.Add(aTask);
+                AddTask(aTask);
                 return aTask;
                 }
             }
