@@ -191,13 +191,18 @@ namespace OekoTempWin.Tests
                     Assert.True(frames.TryTake(out cmd, 5000), "no " + indicator + "-" + cmdNo);
                     Assert.Equal(indicator + "-" + cmdNo, cmd.Indicator + "-" + cmd.Cmd);
                 };
+                // the PC notes an offer after its token round and asks for the token on the next
+                Action handOverForRead = () =>
+                {
+                    controller.OfferTokenSim();
+                    controller.OfferTokenSim();
+                    next(CmdIndicator.CmdReq, CmdNo.Token);
+                    controller.ReqTokenAnswerSim();
+                    next(CmdIndicator.CmdReq, CmdNo.ParamOekoTempRd);
+                };
                 byte[] data = new ActualData().GetBuffer();
                 Parameter parameter = new Parameter();
-                controller.OfferTokenSim();
-                controller.OfferTokenSim();
-                next(CmdIndicator.CmdReq, CmdNo.Token);
-                controller.ReqTokenAnswerSim();
-                next(CmdIndicator.CmdReq, CmdNo.ParamOekoTempRd);
+                handOverForRead();
                 controller.ParamRdAnswerSim(parameter.Buffer);
                 next(CmdIndicator.CmdReq, CmdNo.DataOekoTemp);
                 controller.DataAnswerSim(data);
@@ -208,11 +213,7 @@ namespace OekoTempWin.Tests
                 controller.DataAnswerSim(data);
                 controller.RequestTokenSim();
                 next(CmdIndicator.Answer, CmdNo.Token);
-                controller.OfferTokenSim();
-                controller.OfferTokenSim();
-                next(CmdIndicator.CmdReq, CmdNo.Token);
-                controller.ReqTokenAnswerSim();
-                next(CmdIndicator.CmdReq, CmdNo.ParamOekoTempRd);
+                handOverForRead();
                 parameter[5] = 66;
                 controller.DataAnswerSim(data);
                 controller.ParamRdAnswerSim(parameter.Buffer);
@@ -224,11 +225,7 @@ namespace OekoTempWin.Tests
                 pc.ReadParameter().OnDoneEvent += (s, e) => { throw new InvalidOperationException("done handler"); };
                 controller.RequestTokenSim();
                 next(CmdIndicator.Answer, CmdNo.Token);
-                controller.OfferTokenSim();
-                controller.OfferTokenSim();
-                next(CmdIndicator.CmdReq, CmdNo.Token);
-                controller.ReqTokenAnswerSim();
-                next(CmdIndicator.CmdReq, CmdNo.ParamOekoTempRd);
+                handOverForRead();
                 controller.ParamRdAnswerSim(parameter.Buffer);
                 pc.Dispose();
                 controller.Active = false;
