@@ -1,7 +1,0 @@
-using System.Windows.Forms;
-using System.Security.Permissions;
-
-
-namespace Brarador
-{
-}
