@@ -1012,9 +1012,8 @@ namespace OekoTempWin
             trbOffsetDay.Value = oekoTempCtrl.GetDayOffset(selectedHK);
             trbOffsetNight.Value = oekoTempCtrl.GetNightOffset(selectedHK);
 
-            int ioek = oekoTempCtrl.Parameter[138];
             int j;
-            switch(ioek)
+            switch(oekoTempCtrl.Parameter[OekoTempValues.cBoilerIdx])
             {
                 case 0:
                     rbKesselAus.Checked = true;
@@ -1414,7 +1413,7 @@ namespace OekoTempWin
 
             if (i >= 0)
             {
-                oekoTempCtrl.Parameter[138] = i;
+                oekoTempCtrl.Parameter[OekoTempValues.cBoilerIdx] = i;
                 Task task = new Task(TaskType.WriteParameter);
                 oekoTempCtrl.AddTask(task);
                 task = new Task(TaskType.ReadParameter);
