@@ -65,21 +65,20 @@ namespace Brarador {
         /// <returns>fertige MessageZeile</returns>
         protected virtual String PrepareDiagMessage(DiagMsgType aDiagMsgType, String aMsg) {
             String resStr = "";
-            String Ix = "";
-            Ix = DateTime.Now.ToLongTimeString();
-            Ix += String.Format(":{0:000}", DateTime.Now.Millisecond);
+            String time = DateTime.Now.ToLongTimeString();
+            time += String.Format(":{0:000}", DateTime.Now.Millisecond);
             switch (aDiagMsgType) {
                 case DiagMsgType.Error:
-                    resStr = Ix + "-E:" + aMsg;
+                    resStr = time + "-E:" + aMsg;
                     break;
                 case DiagMsgType.Warning:
-                    resStr = Ix + "-W:" + aMsg;
+                    resStr = time + "-W:" + aMsg;
                     break;
                 case DiagMsgType.Info:
-                    resStr = Ix + "-I:" + aMsg;
+                    resStr = time + "-I:" + aMsg;
                     break;
                 default:
-                    resStr = Ix + "-E: unknown Message type! Message=" + aMsg;
+                    resStr = time + "-E: unknown Message type! Message=" + aMsg;
                     break;
             }
             return resStr;

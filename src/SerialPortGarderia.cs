@@ -130,8 +130,7 @@ namespace Brarador {
         }
 
         public string[] GetPortNames() {
-            string[] strArr = SerialPort.GetPortNames();
-            return strArr;
+            return SerialPort.GetPortNames();
         }
 
         public void Open() {
@@ -178,8 +177,7 @@ namespace Brarador {
             }
 
             set {
-                int i = value;
-                switch (i) {
+                switch (value) {
                     case 9600:
                     case 14400:
                     case 19200:

@@ -6,7 +6,7 @@ namespace Brarador
     #region Klasse OekoTempValues
 
     /// <summary>
-    /// Klasse fr OekoTemp Werte
+    /// Klasse für OekoTemp Werte
     /// </summary>
     public class OekoTempValues
     {
@@ -18,7 +18,7 @@ namespace Brarador
 
         #endregion
 
-        #region ffentliche Eigenschaften
+        #region öffentliche Eigenschaften
 
         public Boolean BoilerHK { get { return this.oekoTempControl.Parameter[OekoTempValues.cBoilerIdx] == 1; } set { if (value) this.oekoTempControl.Parameter[OekoTempValues.cBoilerIdx] = 1; } }
         public Boolean BoilerLock { get { return this.oekoTempControl.Parameter[OekoTempValues.cBoilerIdx] == 4; } set { if (value) this.oekoTempControl.Parameter[OekoTempValues.cBoilerIdx] = 4; } }
@@ -44,46 +44,46 @@ namespace Brarador
             }
         }
 
-        public Boolean OnOffAlwaysOn1 { get { Int32 s = 0, v = 3; return this.oekoTempControl.GetOnOffSetting(s) == v; } set { if (value) { Int32 s = 0, v = 3; this.oekoTempControl.SetOnOffSettingNoTask(s, v); } } }
-        public Boolean OnOffAlwaysOn2 { get { Int32 s = 1, v = 3; return this.oekoTempControl.GetOnOffSetting(s) == v; } set { if (value) { Int32 s = 1, v = 3; this.oekoTempControl.SetOnOffSettingNoTask(s, v); } } }
-        public Boolean OnOffAlwaysOn3 { get { Int32 s = 2, v = 3; return this.oekoTempControl.GetOnOffSetting(s) == v; } set { if (value) { Int32 s = 2, v = 3; this.oekoTempControl.SetOnOffSettingNoTask(s, v); } } }
-        public Boolean OnOffAntiFreez1 { get { Int32 s = 0, v = 1; return this.oekoTempControl.GetOnOffSetting(s) == v; } set { if (value) { Int32 s = 0, v = 1; this.oekoTempControl.SetOnOffSettingNoTask(s, v); } } }
-        public Boolean OnOffAntiFreez2 { get { Int32 s = 1, v = 1; return this.oekoTempControl.GetOnOffSetting(s) == v; } set { if (value) { Int32 s = 1, v = 1; this.oekoTempControl.SetOnOffSettingNoTask(s, v); } } }
-        public Boolean OnOffAntiFreez3 { get { Int32 s = 2, v = 1; return this.oekoTempControl.GetOnOffSetting(s) == v; } set { if (value) { Int32 s = 2, v = 1; this.oekoTempControl.SetOnOffSettingNoTask(s, v); } } }
+        public Boolean OnOffAlwaysOn1 { get { return this.oekoTempControl.GetOnOffSetting(0) == 3; } set { if (value) this.oekoTempControl.SetOnOffSettingNoTask(0, 3); } }
+        public Boolean OnOffAlwaysOn2 { get { return this.oekoTempControl.GetOnOffSetting(1) == 3; } set { if (value) this.oekoTempControl.SetOnOffSettingNoTask(1, 3); } }
+        public Boolean OnOffAlwaysOn3 { get { return this.oekoTempControl.GetOnOffSetting(2) == 3; } set { if (value) this.oekoTempControl.SetOnOffSettingNoTask(2, 3); } }
+        public Boolean OnOffAntiFreez1 { get { return this.oekoTempControl.GetOnOffSetting(0) == 1; } set { if (value) this.oekoTempControl.SetOnOffSettingNoTask(0, 1); } }
+        public Boolean OnOffAntiFreez2 { get { return this.oekoTempControl.GetOnOffSetting(1) == 1; } set { if (value) this.oekoTempControl.SetOnOffSettingNoTask(1, 1); } }
+        public Boolean OnOffAntiFreez3 { get { return this.oekoTempControl.GetOnOffSetting(2) == 1; } set { if (value) this.oekoTempControl.SetOnOffSettingNoTask(2, 1); } }
 
-        public Boolean OnOffLevel1 { get { Int32 s = 0, v = 4; return this.oekoTempControl.GetOnOffSetting(s) >= v; } }
-        public Boolean OnOffLevel2 { get { Int32 s = 1, v = 4; return this.oekoTempControl.GetOnOffSetting(s) >= v; } }
-        public Boolean OnOffLevel3 { get { Int32 s = 2, v = 4; return this.oekoTempControl.GetOnOffSetting(s) >= v; } }
-        public Int32 OnOffLevelValue1 { get { Int32 s = 0, v = this.oekoTempControl.GetOnOffSetting(s); return v < 4 ? 4 : v; } set { if (value >= 4) { Int32 s = 0; this.oekoTempControl.SetOnOffSettingNoTask(s, value); } } }
-        public Int32 OnOffLevelValue2 { get { Int32 s = 1, v = this.oekoTempControl.GetOnOffSetting(s); return v < 4 ? 4 : v; } set { if (value >= 4) { Int32 s = 1; this.oekoTempControl.SetOnOffSettingNoTask(s, value); } } }
-        public Int32 OnOffLevelValue3 { get { Int32 s = 2, v = this.oekoTempControl.GetOnOffSetting(s); return v < 4 ? 4 : v; } set { if (value >= 4) { Int32 s = 2; this.oekoTempControl.SetOnOffSettingNoTask(s, value); } } }
+        public Boolean OnOffLevel1 { get { return this.oekoTempControl.GetOnOffSetting(0) >= 4; } }
+        public Boolean OnOffLevel2 { get { return this.oekoTempControl.GetOnOffSetting(1) >= 4; } }
+        public Boolean OnOffLevel3 { get { return this.oekoTempControl.GetOnOffSetting(2) >= 4; } }
+        public Int32 OnOffLevelValue1 { get { Int32 v = this.oekoTempControl.GetOnOffSetting(0); return v < 4 ? 4 : v; } set { if (value >= 4) this.oekoTempControl.SetOnOffSettingNoTask(0, value); } }
+        public Int32 OnOffLevelValue2 { get { Int32 v = this.oekoTempControl.GetOnOffSetting(1); return v < 4 ? 4 : v; } set { if (value >= 4) this.oekoTempControl.SetOnOffSettingNoTask(1, value); } }
+        public Int32 OnOffLevelValue3 { get { Int32 v = this.oekoTempControl.GetOnOffSetting(2); return v < 4 ? 4 : v; } set { if (value >= 4) this.oekoTempControl.SetOnOffSettingNoTask(2, value); } }
 
-        public Boolean OnOffOff1 { get { Int32 s = 0, v = 0; return this.oekoTempControl.GetOnOffSetting(s) == v; } set { if (value) { Int32 s = 0, v = 0; this.oekoTempControl.SetOnOffSettingNoTask(s, v); } } }
-        public Boolean OnOffOff2 { get { Int32 s = 1, v = 0; return this.oekoTempControl.GetOnOffSetting(s) == v; } set { if (value) { Int32 s = 1, v = 0; this.oekoTempControl.SetOnOffSettingNoTask(s, v); } } }
-        public Boolean OnOffOff3 { get { Int32 s = 2, v = 0; return this.oekoTempControl.GetOnOffSetting(s) == v; } set { if (value) { Int32 s = 2, v = 0; this.oekoTempControl.SetOnOffSettingNoTask(s, v); } } }
-        public Boolean OnOffOverPlus1 { get { Int32 s = 0, v = 2; return this.oekoTempControl.GetOnOffSetting(s) == v; } set { if (value) { Int32 s = 0, v = 2; this.oekoTempControl.SetOnOffSettingNoTask(s, v); } } }
-        public Boolean OnOffOverPlus2 { get { Int32 s = 1, v = 2; return this.oekoTempControl.GetOnOffSetting(s) == v; } set { if (value) { Int32 s = 1, v = 2; this.oekoTempControl.SetOnOffSettingNoTask(s, v); } } }
-        public Boolean OnOffOverPlus3 { get { Int32 s = 2, v = 2; return this.oekoTempControl.GetOnOffSetting(s) == v; } set { if (value) { Int32 s = 2, v = 2; this.oekoTempControl.SetOnOffSettingNoTask(s, v); } } }
+        public Boolean OnOffOff1 { get { return this.oekoTempControl.GetOnOffSetting(0) == 0; } set { if (value) this.oekoTempControl.SetOnOffSettingNoTask(0, 0); } }
+        public Boolean OnOffOff2 { get { return this.oekoTempControl.GetOnOffSetting(1) == 0; } set { if (value) this.oekoTempControl.SetOnOffSettingNoTask(1, 0); } }
+        public Boolean OnOffOff3 { get { return this.oekoTempControl.GetOnOffSetting(2) == 0; } set { if (value) this.oekoTempControl.SetOnOffSettingNoTask(2, 0); } }
+        public Boolean OnOffOverPlus1 { get { return this.oekoTempControl.GetOnOffSetting(0) == 2; } set { if (value) this.oekoTempControl.SetOnOffSettingNoTask(0, 2); } }
+        public Boolean OnOffOverPlus2 { get { return this.oekoTempControl.GetOnOffSetting(1) == 2; } set { if (value) this.oekoTempControl.SetOnOffSettingNoTask(1, 2); } }
+        public Boolean OnOffOverPlus3 { get { return this.oekoTempControl.GetOnOffSetting(2) == 2; } set { if (value) this.oekoTempControl.SetOnOffSettingNoTask(2, 2); } }
 
-        public Boolean PartyDay1 { get { Int32 s = 0, v = 1; return this.oekoTempControl.GetPartySetting(s) == v; } set { if (value) { Int32 s = 0, v = 1; this.oekoTempControl.SetPartySettingNoTask(s, v); } } }
-        public Boolean PartyDay2 { get { Int32 s = 1, v = 1; return this.oekoTempControl.GetPartySetting(s) == v; } set { if (value) { Int32 s = 1, v = 1; this.oekoTempControl.SetPartySettingNoTask(s, v); } } }
-        public Boolean PartyDay3 { get { Int32 s = 2, v = 1; return this.oekoTempControl.GetPartySetting(s) == v; } set { if (value) { Int32 s = 2, v = 1; this.oekoTempControl.SetPartySettingNoTask(s, v); } } }
-        public Boolean PartyNight1 { get { Int32 s = 0, v = 2; return this.oekoTempControl.GetPartySetting(s) == v; } set { if (value) { Int32 s = 0, v = 2; this.oekoTempControl.SetPartySettingNoTask(s, v); } } }
-        public Boolean PartyNight2 { get { Int32 s = 1, v = 2; return this.oekoTempControl.GetPartySetting(s) == v; } set { if (value) { Int32 s = 1, v = 2; this.oekoTempControl.SetPartySettingNoTask(s, v); } } }
-        public Boolean PartyNight3 { get { Int32 s = 2, v = 2; return this.oekoTempControl.GetPartySetting(s) == v; } set { if (value) { Int32 s = 2, v = 2; this.oekoTempControl.SetPartySettingNoTask(s, v); } } }
-        public Boolean PartyOff1 { get { Int32 s = 0, v = 0; return this.oekoTempControl.GetPartySetting(s) == v; } set { if (value) { Int32 s = 0, v = 0; this.oekoTempControl.SetPartySettingNoTask(s, v); } } }
-        public Boolean PartyOff2 { get { Int32 s = 1, v = 0; return this.oekoTempControl.GetPartySetting(s) == v; } set { if (value) { Int32 s = 1, v = 0; this.oekoTempControl.SetPartySettingNoTask(s, v); } } }
-        public Boolean PartyOff3 { get { Int32 s = 2, v = 0; return this.oekoTempControl.GetPartySetting(s) == v; } set { if (value) { Int32 s = 2, v = 0; this.oekoTempControl.SetPartySettingNoTask(s, v); } } }
-        public Boolean PartyWindowDay1 { get { Int32 s = 0, v = 3; return this.oekoTempControl.GetPartySetting(s) == v; } set { if (value) { Int32 s = 0, v = 3; this.oekoTempControl.SetPartySettingNoTask(s, v); } } }
-        public Boolean PartyWindowDay2 { get { Int32 s = 1, v = 3; return this.oekoTempControl.GetPartySetting(s) == v; } set { if (value) { Int32 s = 1, v = 3; this.oekoTempControl.SetPartySettingNoTask(s, v); } } }
-        public Boolean PartyWindowDay3 { get { Int32 s = 2, v = 3; return this.oekoTempControl.GetPartySetting(s) == v; } set { if (value) { Int32 s = 2, v = 3; this.oekoTempControl.SetPartySettingNoTask(s, v); } } }
-        public Boolean PartyWindowNight1 { get { Int32 s = 0, v = 4; return this.oekoTempControl.GetPartySetting(s) == v; } set { if (value) { Int32 s = 0, v = 4; this.oekoTempControl.SetPartySettingNoTask(s, v); } } }
-        public Boolean PartyWindowNight2 { get { Int32 s = 1, v = 4; return this.oekoTempControl.GetPartySetting(s) == v; } set { if (value) { Int32 s = 1, v = 4; this.oekoTempControl.SetPartySettingNoTask(s, v); } } }
-        public Boolean PartyWindowNight3 { get { Int32 s = 2, v = 4; return this.oekoTempControl.GetPartySetting(s) == v; } set { if (value) { Int32 s = 2, v = 4; this.oekoTempControl.SetPartySettingNoTask(s, v); } } }
+        public Boolean PartyDay1 { get { return this.oekoTempControl.GetPartySetting(0) == 1; } set { if (value) this.oekoTempControl.SetPartySettingNoTask(0, 1); } }
+        public Boolean PartyDay2 { get { return this.oekoTempControl.GetPartySetting(1) == 1; } set { if (value) this.oekoTempControl.SetPartySettingNoTask(1, 1); } }
+        public Boolean PartyDay3 { get { return this.oekoTempControl.GetPartySetting(2) == 1; } set { if (value) this.oekoTempControl.SetPartySettingNoTask(2, 1); } }
+        public Boolean PartyNight1 { get { return this.oekoTempControl.GetPartySetting(0) == 2; } set { if (value) this.oekoTempControl.SetPartySettingNoTask(0, 2); } }
+        public Boolean PartyNight2 { get { return this.oekoTempControl.GetPartySetting(1) == 2; } set { if (value) this.oekoTempControl.SetPartySettingNoTask(1, 2); } }
+        public Boolean PartyNight3 { get { return this.oekoTempControl.GetPartySetting(2) == 2; } set { if (value) this.oekoTempControl.SetPartySettingNoTask(2, 2); } }
+        public Boolean PartyOff1 { get { return this.oekoTempControl.GetPartySetting(0) == 0; } set { if (value) this.oekoTempControl.SetPartySettingNoTask(0, 0); } }
+        public Boolean PartyOff2 { get { return this.oekoTempControl.GetPartySetting(1) == 0; } set { if (value) this.oekoTempControl.SetPartySettingNoTask(1, 0); } }
+        public Boolean PartyOff3 { get { return this.oekoTempControl.GetPartySetting(2) == 0; } set { if (value) this.oekoTempControl.SetPartySettingNoTask(2, 0); } }
+        public Boolean PartyWindowDay1 { get { return this.oekoTempControl.GetPartySetting(0) == 3; } set { if (value) this.oekoTempControl.SetPartySettingNoTask(0, 3); } }
+        public Boolean PartyWindowDay2 { get { return this.oekoTempControl.GetPartySetting(1) == 3; } set { if (value) this.oekoTempControl.SetPartySettingNoTask(1, 3); } }
+        public Boolean PartyWindowDay3 { get { return this.oekoTempControl.GetPartySetting(2) == 3; } set { if (value) this.oekoTempControl.SetPartySettingNoTask(2, 3); } }
+        public Boolean PartyWindowNight1 { get { return this.oekoTempControl.GetPartySetting(0) == 4; } set { if (value) this.oekoTempControl.SetPartySettingNoTask(0, 4); } }
+        public Boolean PartyWindowNight2 { get { return this.oekoTempControl.GetPartySetting(1) == 4; } set { if (value) this.oekoTempControl.SetPartySettingNoTask(1, 4); } }
+        public Boolean PartyWindowNight3 { get { return this.oekoTempControl.GetPartySetting(2) == 4; } set { if (value) this.oekoTempControl.SetPartySettingNoTask(2, 4); } }
 
-        public Boolean VacationOn1 { get { Int32 s = 0; return this.oekoTempControl.GetVacationSetting(s); } set { Int32 s = 0; this.oekoTempControl.SetVacationSettingNoTask(s, value); } }
-        public Boolean VacationOn2 { get { Int32 s = 1; return this.oekoTempControl.GetVacationSetting(s); } set { Int32 s = 1; this.oekoTempControl.SetVacationSettingNoTask(s, value); } }
-        public Boolean VacationOn3 { get { Int32 s = 2; return this.oekoTempControl.GetVacationSetting(s); } set { Int32 s = 2; this.oekoTempControl.SetVacationSettingNoTask(s, value); } }
+        public Boolean VacationOn1 { get { return this.oekoTempControl.GetVacationSetting(0); } set { this.oekoTempControl.SetVacationSettingNoTask(0, value); } }
+        public Boolean VacationOn2 { get { return this.oekoTempControl.GetVacationSetting(1); } set { this.oekoTempControl.SetVacationSettingNoTask(1, value); } }
+        public Boolean VacationOn3 { get { return this.oekoTempControl.GetVacationSetting(2); } set { this.oekoTempControl.SetVacationSettingNoTask(2, value); } }
 
         #endregion
     }
