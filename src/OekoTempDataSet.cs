@@ -67,7 +67,7 @@ namespace Brarador {
                     for (int i = tTemperatures.Rows.Count; i < 16; i++) {
                         tTemperatures.Rows.Add(tTemperatures.NewRow());
                         tTemperatures.Rows[i]["Name"] = "T" + i.ToString();
-                        tTemperatures.Rows[i]["Value"] = (double)(0.0);
+                        tTemperatures.Rows[i]["Value"] = 0.0;
                     }
                 }
 
@@ -75,7 +75,7 @@ namespace Brarador {
                     for (int i = tDigiOut.Rows.Count; i < 16; i++) {
                         tDigiOut.Rows.Add(tDigiOut.NewRow());
                         tDigiOut.Rows[i]["Name"] = "Ausgang " + i.ToString();
-                        tDigiOut.Rows[i]["Value"] = (bool)(false);
+                        tDigiOut.Rows[i]["Value"] = false;
                     }
                 }
                 

@@ -133,7 +133,7 @@ namespace Brarador
                         {
                             for(int i=0;i<=550;i++)
                                 {
-                                    oekoTempDataSet.Tables["Parameter"].Rows[i]["Value"]=(int)Parameter[i];
+                                    oekoTempDataSet.Tables["Parameter"].Rows[i]["Value"]=Parameter[i];
                                     }
                             Parameter.Updated=false;
                             }
@@ -350,7 +350,7 @@ namespace Brarador
                         IsOnline=true;
                         lock(CmdList)
                             {
-                                currentCommand=(OekoTempCmd)CmdList[0];
+                                currentCommand=CmdList[0];
                                 CmdList.RemoveAt(0);
                                 }
                         if(currentCommand.Indicator==CmdIndicator.Offer &&	currentCommand.Cmd==CmdNo.Token)
@@ -458,7 +458,7 @@ namespace Brarador
                         {
                             lock(taskQueue)
                                 {
-                                    currentTask=(Task)taskQueue[0];
+                                    currentTask=taskQueue[0];
                                     currentTask.SyncControl=syncControl;
                                     taskQueue.RemoveAt(0);
                                     }
@@ -496,7 +496,7 @@ namespace Brarador
                     }
                 private int ReadSignedParamByte(int idx)
                 {
-                    int aValue=(int)Parameter[idx];
+                    int aValue=Parameter[idx];
                     if(aValue>255)
                         {
                             return -99999;

@@ -29,13 +29,13 @@ namespace Brarador
             temperaturen = new List<double>();
             for (int idx = 0; idx < 16; idx++)
             {
-                temperaturen.Add((double)0);
+                temperaturen.Add(0);
             }
 
             status = new List<ushort>();
             for (int idx = 0; idx < 60; idx++)
             {
-                status.Add((ushort)0);
+                status.Add(0);
             }
         }
         #endregion
@@ -80,7 +80,7 @@ namespace Brarador
             int h = aWord / 100;
             int m = aWord - h * 100;
             this.uhrzeit = new TimeSpan(h, m, 0);
-            ushort aByte = Convert.ToUInt16((int)aCmd.ReadByte() + ((int)aCmd.ReadByte() << 8));
+            ushort aByte = Convert.ToUInt16(aCmd.ReadByte() + (aCmd.ReadByte() << 8));
             ushort zaehler = 0x0001;
             for (int i = 0; i < 16; i++)
             {
@@ -104,7 +104,7 @@ namespace Brarador
             #region Status
             for (int i = 40; i < 60; i++)
             {
-                status[i] = (ushort)aCmd.SwapWord(aCmd.ReadWord());
+                status[i] = aCmd.SwapWord(aCmd.ReadWord());
             }
             #endregion
             this.spezWaermekap = ((double)aCmd.ReadByte()) / 10;

@@ -32,11 +32,11 @@ namespace Brarador
             {
                 if (i < 80)
                 {
-                    WordArray.Add((ushort)0);
+                    WordArray.Add(0);
                 }
                 else
                 {
-                    ByteArray.Add((byte)0);
+                    ByteArray.Add(0);
                 }
             }
             updated = false;
@@ -86,8 +86,8 @@ namespace Brarador
                     {
                         if (i < 80)
                         {
-                            b[j++] = Convert.ToByte((int)(WordArray[i] & 0xff00) >> 8);
-                            b[j++] = Convert.ToByte((int)WordArray[i] & 0xff);
+                            b[j++] = Convert.ToByte((WordArray[i] & 0xff00) >> 8);
+                            b[j++] = Convert.ToByte(WordArray[i] & 0xff);
                         }
                         else
                         {
