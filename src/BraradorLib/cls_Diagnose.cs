@@ -7,7 +7,7 @@ namespace Brarador
 
     /// <summary>
     /// Interface IDiagnoseRq, exakter interface type ist DiagnoseRq
-    /// Fr Unittests refactored (Generalisierung) und dann dependency injection
+    /// Für Unittests refactored (Generalisierung) und dann dependency injection
     /// </summary>
     public interface IDiagnoseRq
     {
